@@ -1,4 +1,7 @@
 using System;
+using BepInEx;
+using BepInEx.Configuration;
+using BepInEx.Logging;
 using HarmonyLib;
 using UnityEngine;
 
@@ -82,5 +85,39 @@ internal static class Player_OnDeath_Patch
         DeathrattlePlugin.Instance.OnPlayerDied(message, position);
         if (ZRoutedRpc.instance != null)
             ZRoutedRpc.instance.InvokeRoutedRPC(0, "Deathrattle_PlayerDied", __instance.GetPlayerName(), message, position);
+    }
+}
+
+[HarmonyPatch(typeof(Character), nameof(Character.ApplyDamage))]
+internal static class Character_ApplyDamage_Patch
+{
+    static void Prefix(Character __instance, HitData hit) { if (__instance == Player.m_localPlayer) DeathrattlePlugin.LastLocalHit = hit; }
+}
+
+[BepInPlugin("deathrattle", "Deathrattle", "1.0.0")]
+public class DeathrattlePlugin : BaseUnityPlugin
+{
+    public static DeathrattlePlugin Instance;
+    public static ManualLogSource Log;
+    public static HitData LastLocalHit;
+    public static string? PendingLocalMessage;
+    public static float PendingLocalTime, LocalDeathTime;
+    private ConfigEntry<bool> messagesEnabled;
+    public bool MessagesEnabled => messagesEnabled.Value;
+
+    public void Awake()
+    {
+        Instance = this;
+        Log = Logger;
+        messagesEnabled = Config.Bind("General", "MessagesEnabled", true, "Show who or what killed a player");
+        new Harmony("deathrattle").PatchAll();
+    }
+
+    public string BuildDeathMessage(Player player) =>
+        player.GetPlayerName() + (LastLocalHit?.GetAttacker() is Character attacker ? " was killed by " + attacker.GetHoverName() : " died");
+
+    public void OnPlayerDied(string message, Vector3 position)
+    {
+        if (MessagesEnabled) MessageHud.instance.ShowMessage(MessageHud.MessageType.Center, message);
     }
 }
