@@ -1,4 +1,3 @@
-using System;
 using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
@@ -10,7 +9,6 @@ namespace Deathrattle;
 [HarmonyPatch(typeof(Game), "Start")]
 internal static class Game_Start_Patch
 {
-    private static Action<long, string, string, Vector3> h;
     static void Postfix()
     {
         if (ZRoutedRpc.instance == null) 
